@@ -8,7 +8,6 @@ using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.Security;
 using System.Net;
-using Pragma32ToGPAIS;
 
 namespace PragmaToGPAIS
 {
@@ -69,6 +68,8 @@ namespace PragmaToGPAIS
 
             // date: Sat, 11 May 2019 03:57:49 GMT
             string utc = response.Headers["date"];
+            // atsakymas uždaromas, kitaip ryšys lieka užimtas ir trečias kreipinys laukia iki laiko pabaigos
+            response.Close();
 
             // The HTTP Date header uses the fixed English format, hence the invariant culture. A
             // missing or differently formatted header throws, and the caller then falls back to

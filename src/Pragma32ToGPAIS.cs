@@ -525,7 +525,7 @@ namespace PragmaToGPAIS
 
             var httpClient = new System.Net.Http.HttpClient();
 
-            var response = httpClient.GetStringAsync("https://check-tls.akamai.io/v1/tlsinfo.json");
+            var response = httpClient.GetStringAsync(Properties.Settings.Default.TLSTestUrl);
 
             // Result blocks until the request completes. A failure arrives as an
             // AggregateException, which is not a SystemException and so is not caught in Main.

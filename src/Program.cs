@@ -998,8 +998,8 @@ namespace PragmaToGPAIS
                     Console.WriteLine("Suformuotas xml failas: " + faile);
 
                     // The upload reads the file just written, so it must come after the using
-                    // block has flushed and closed the stream.
-                    if (sendViaWS)
+                    // block has flushed and closed the stream. TERM režimu failas neperduodamas.
+                    if (sendViaWS && customizationPar.ToUpper() != "TERM")
                     {
                         this.SendViaWS(komanda, subjektoKodas, faile);
                     }
@@ -1195,7 +1195,7 @@ namespace PragmaToGPAIS
                     }
                     Console.WriteLine("Suformuotas xml failas: " + faile);
 
-                    if (sendViaWS)
+                    if (sendViaWS && customizationPar.ToUpper() != "TERM")
                     {
                         SendViaWS(komanda, subjektoKodas, faile);
                     }
