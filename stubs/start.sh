@@ -20,9 +20,10 @@ mariadb -e "CREATE DATABASE IF NOT EXISTS pragma;
     GRANT ALL ON pragma.* TO 'pragma'@'localhost';"
 mariadb pragma < "$here/pragma-db.sql"
 
-# sertifikatas localhost, kuriuo pasitiki Mono
+# sertifikatas localhost, kuriuo pasitiki Mono; kiekvieno sertifikato subjektas kitas, kad cert-sync
+# pakeistų ankstesnįjį, o ne jį pašalintų kartu su naujuoju
 if [ ! -f "$run/cert.pem" ]; then
-    openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj /CN=localhost \
+    openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=localhost/O=GPAIS stand-in $(date +%s%N)" \
         -addext subjectAltName=DNS:localhost -keyout "$run/key.pem" -out "$run/cert.pem" 2>/dev/null
 fi
 cert-sync --user "$run/cert.pem" >/dev/null
