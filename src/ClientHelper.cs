@@ -68,7 +68,7 @@ namespace PragmaToGPAIS
 
             // date: Sat, 11 May 2019 03:57:49 GMT
             string utc = response.Headers["date"];
-            // atsakymas uždaromas, kitaip ryšys lieka užimtas ir trečias kreipinys laukia iki laiko pabaigos
+            // atsakymas uždaromas, kad ryšys neliktų užimtas kitam kreipiniui
             response.Close();
 
             // The HTTP Date header uses the fixed English format, hence the invariant culture. A

@@ -998,7 +998,8 @@ namespace PragmaToGPAIS
                     Console.WriteLine("Suformuotas xml failas: " + faile);
 
                     // The upload reads the file just written, so it must come after the using
-                    // block has flushed and closed the stream. TERM režimu failas neperduodamas.
+                    // block has flushed and closed the stream.
+                    // TERM režimu failas suformuojamas, bet neperduodamas.
                     if (sendViaWS && customizationPar.ToUpper() != "TERM")
                     {
                         this.SendViaWS(komanda, subjektoKodas, faile);

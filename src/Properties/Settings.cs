@@ -31,7 +31,7 @@ namespace PragmaToGPAIS.Properties
             get { return (string)this["TLSTestUrl"]; }
         }
 
-        // paleidimo parametru gauta prisijungimo eilute pakeicia P32ConnectionString
+        // iš paleidimo parametrų gauta prisijungimo eilutė pakeičia P32ConnectionString
         public string ChangeConnectionString
         {
             set { this["P32ConnectionString"] = value; }
