@@ -13,6 +13,7 @@ namespace PragmaToGPAIS.Tests
     {
         public const string Rysys = "Provider=SQLOLEDB;Data Source=localhost;Initial Catalog=pragma;User ID=pragma;Password=pragma";
         public const string Versija = "1.0.0.0";
+        private const string MariaDb = "Server=localhost;Database=pragma;User ID=pragma;Password=pragma";
 
         public static readonly string AppPath = Path.GetDirectoryName(typeof(Sync).Assembly.Location);
         public static readonly string Stubs = Path.Combine(RastiSakni(AppPath), "stubs");
@@ -60,7 +61,7 @@ namespace PragmaToGPAIS.Tests
 
         public static void Sql(string sql, params object[] reiksmes)
         {
-            using (MySqlConnection conn = new MySqlConnection("Server=localhost;Database=pragma;User ID=pragma;Password=pragma"))
+            using (MySqlConnection conn = new MySqlConnection(MariaDb))
             using (MySqlCommand cmd = new MySqlCommand(sql, conn))
             {
                 foreach (object reiksme in reiksmes)
@@ -75,7 +76,7 @@ namespace PragmaToGPAIS.Tests
         // failo antraštėje įrašytas rezultatas ir pranešimas
         public static Tuple<int?, string> Rezultatas(int failasID)
         {
-            using (MySqlConnection conn = new MySqlConnection("Server=localhost;Database=pragma;User ID=pragma;Password=pragma"))
+            using (MySqlConnection conn = new MySqlConnection(MariaDb))
             using (MySqlCommand cmd = new MySqlCommand("SELECT ImportoRezultatas, ImportoPranesimas FROM IEGPAIS_Failas WHERE IEGPAIS_FailasID = ?", conn))
             {
                 cmd.Parameters.Add(new MySqlParameter { Value = failasID });
