@@ -107,10 +107,9 @@ namespace PragmaToGPAIS
 
             if (dr[fieldName] != null && dr[fieldName] != System.DBNull.Value && dr[fieldName].ToString().Trim() != "")
             {
-                // The field must hold a boxed double, or the cast throws InvalidCastException even
-                // for numeric SQL types. The result is rounded to 6 places with banker's rounding,
-                // e.g. 1.23456789 gives 1.234568.
-                result = Math.Round(Convert.ToDecimal((double)dr[fieldName]), 6);
+                // The field may hold a boxed double or decimal (numeric SQL types). The result is
+                // rounded to 6 places with banker's rounding, e.g. 1.23456789 gives 1.234568.
+                result = Math.Round(Convert.ToDecimal(dr[fieldName]), 6);
             }
 
             return result;

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.OleDb;
+using System.Globalization;
 using System.Net.Http;
 
 using Ms = System.IO;
@@ -196,10 +197,10 @@ namespace PragmaToGPAIS
                             Console.WriteLine("Nenurodytas  failo ID");
                         }
                     }
-                    catch
+                    catch (Exception ef)
                     {
-                        action_result = -6;     //Nenurodytas failo ID
-                        Console.WriteLine("Nenurodytas  failo ID");
+                        action_result = -6;
+                        Console.WriteLine("Klaida: " + ef.Message);
                         continue;
                     }
                 }
@@ -319,9 +320,9 @@ namespace PragmaToGPAIS
                         }
                         if (Helpers.DataRowFieldIsNotEmpty(taApData[j], "SvorisTonomis"))
                         {
-                            // decimal.ToString uses the current culture, so a weight of 0.125 is
-                            // written as "0,125" under a culture with a comma decimal separator.
-                            xmlApGaminys.svoris = Helpers.ExtractDecimalFromDataRow(taApData[j], "SvorisTonomis").ToString();
+                            // Written with the invariant culture, so a weight of 0.125 is "0.125"
+                            // under a culture with a comma decimal separator too.
+                            xmlApGaminys.svoris = Helpers.ExtractDecimalFromDataRow(taApData[j], "SvorisTonomis").ToString(CultureInfo.InvariantCulture);
                         }
                         if (Helpers.DataRowFieldIsNotEmpty(taApData[j], "PradetaTiektiNuo"))
                         {
@@ -371,7 +372,7 @@ namespace PragmaToGPAIS
                             }
                             if (Helpers.DataRowFieldIsNotEmpty(taApPakData[k], "SvorisTonomis"))
                             {
-                                xmlApPakuote.svoris = Helpers.ExtractDecimalFromDataRow(taApPakData[k], "SvorisTonomis").ToString();
+                                xmlApPakuote.svoris = Helpers.ExtractDecimalFromDataRow(taApPakData[k], "SvorisTonomis").ToString(CultureInfo.InvariantCulture);
                             }
                             if (Helpers.DataRowFieldIsNotEmpty(taApPakData[k], "PradetaTiektiNuo"))
                             {
@@ -423,7 +424,7 @@ namespace PragmaToGPAIS
                         }
                         if (Helpers.DataRowFieldIsNotEmpty(taAgData[j], "SvorisTonomis"))
                         {
-                            xmlAlyvosGam.svoris = Helpers.ExtractDecimalFromDataRow(taAgData[j], "SvorisTonomis").ToString();
+                            xmlAlyvosGam.svoris = Helpers.ExtractDecimalFromDataRow(taAgData[j], "SvorisTonomis").ToString(CultureInfo.InvariantCulture);
                         }
                         if (Helpers.DataRowFieldIsNotEmpty(taAgData[j], "PradetaTiektiNuo"))
                         {
@@ -480,7 +481,7 @@ namespace PragmaToGPAIS
                             }
                             if (Helpers.DataRowFieldIsNotEmpty(taAgPakData[k], "SvorisTonomis"))
                             {
-                                xmlAgPakuote.svoris = Helpers.ExtractDecimalFromDataRow(taAgPakData[k], "SvorisTonomis").ToString();
+                                xmlAgPakuote.svoris = Helpers.ExtractDecimalFromDataRow(taAgPakData[k], "SvorisTonomis").ToString(CultureInfo.InvariantCulture);
                             }
                             if (Helpers.DataRowFieldIsNotEmpty(taAgPakData[k], "PradetaTiektiNuo"))
                             {
@@ -524,7 +525,7 @@ namespace PragmaToGPAIS
                         }
                         if (Helpers.DataRowFieldIsNotEmpty(taBtData[j], "SvorisTonomis"))
                         {
-                            xmlBaterijaGam.svoris = Helpers.ExtractDecimalFromDataRow(taBtData[j], "SvorisTonomis").ToString();
+                            xmlBaterijaGam.svoris = Helpers.ExtractDecimalFromDataRow(taBtData[j], "SvorisTonomis").ToString(CultureInfo.InvariantCulture);
                         }
                         if (Helpers.DataRowFieldIsNotEmpty(taBtData[j], "PradetaTiektiNuo"))
                         {
@@ -592,7 +593,7 @@ namespace PragmaToGPAIS
                             }
                             if (Helpers.DataRowFieldIsNotEmpty(taBtPakData[k], "SvorisTonomis"))
                             {
-                                xmlBtPakuote.svoris = Helpers.ExtractDecimalFromDataRow(taBtPakData[k], "SvorisTonomis").ToString();
+                                xmlBtPakuote.svoris = Helpers.ExtractDecimalFromDataRow(taBtPakData[k], "SvorisTonomis").ToString(CultureInfo.InvariantCulture);
                             }
                             if (Helpers.DataRowFieldIsNotEmpty(taBtPakData[k], "PradetaTiektiNuo"))
                             {
@@ -638,7 +639,7 @@ namespace PragmaToGPAIS
                         }
                         if (Helpers.DataRowFieldIsNotEmpty(taEEIData[j], "SvorisTonomis"))
                         {
-                            xmlEEI.svoris = Helpers.ExtractDecimalFromDataRow(taEEIData[j], "SvorisTonomis").ToString();
+                            xmlEEI.svoris = Helpers.ExtractDecimalFromDataRow(taEEIData[j], "SvorisTonomis").ToString(CultureInfo.InvariantCulture);
                         }
                         if (Helpers.DataRowFieldIsNotEmpty(taEEIData[j], "PradetaTiektiNuo"))
                         {
@@ -694,7 +695,7 @@ namespace PragmaToGPAIS
                             }
                             if (Helpers.DataRowFieldIsNotEmpty(taEeiPakData[k], "SvorisTonomis"))
                             {
-                                xmlEeiPakuote.svoris = Helpers.ExtractDecimalFromDataRow(taEeiPakData[k], "SvorisTonomis").ToString();
+                                xmlEeiPakuote.svoris = Helpers.ExtractDecimalFromDataRow(taEeiPakData[k], "SvorisTonomis").ToString(CultureInfo.InvariantCulture);
                             }
                             if (Helpers.DataRowFieldIsNotEmpty(taEeiPakData[k], "PradetaTiektiNuo"))
                             {
@@ -738,7 +739,7 @@ namespace PragmaToGPAIS
                         }
                         if (Helpers.DataRowFieldIsNotEmpty(taTPData[j], "SvorisTonomis"))
                         {
-                            xmlTP.svoris = Helpers.ExtractDecimalFromDataRow(taTPData[j], "SvorisTonomis").ToString();
+                            xmlTP.svoris = Helpers.ExtractDecimalFromDataRow(taTPData[j], "SvorisTonomis").ToString(CultureInfo.InvariantCulture);
                         }
                         if (Helpers.DataRowFieldIsNotEmpty(taTPData[j], "PradetaTiektiNuo"))
                         {
@@ -791,7 +792,7 @@ namespace PragmaToGPAIS
                             }
                             if (Helpers.DataRowFieldIsNotEmpty(taTpPakData[k], "SvorisTonomis"))
                             {
-                                xmlTpPakuote.svoris = Helpers.ExtractDecimalFromDataRow(taTpPakData[k], "SvorisTonomis").ToString();
+                                xmlTpPakuote.svoris = Helpers.ExtractDecimalFromDataRow(taTpPakData[k], "SvorisTonomis").ToString(CultureInfo.InvariantCulture);
                             }
                             if (Helpers.DataRowFieldIsNotEmpty(taTpPakData[k], "PradetaTiektiNuo"))
                             {
@@ -837,7 +838,7 @@ namespace PragmaToGPAIS
                         }
                         if (Helpers.DataRowFieldIsNotEmpty(taPVData[j], "SvorisTonomis"))
                         {
-                            xmlPrekVien.svoris = Helpers.ExtractDecimalFromDataRow(taPVData[j], "SvorisTonomis").ToString();
+                            xmlPrekVien.svoris = Helpers.ExtractDecimalFromDataRow(taPVData[j], "SvorisTonomis").ToString(CultureInfo.InvariantCulture);
                         }
                         if (Helpers.DataRowFieldIsNotEmpty(taPVData[j], "PradetaTiektiNuo"))
                         {
@@ -932,7 +933,7 @@ namespace PragmaToGPAIS
                             }
                             if (Helpers.DataRowFieldIsNotEmpty(taPVPakPV[k], "SvorisTonomis"))
                             {
-                                xmlPVPakuote.svoris = Helpers.ExtractDecimalFromDataRow(taPVPakPV[k], "SvorisTonomis").ToString();
+                                xmlPVPakuote.svoris = Helpers.ExtractDecimalFromDataRow(taPVPakPV[k], "SvorisTonomis").ToString(CultureInfo.InvariantCulture);
                             }
                             if (Helpers.DataRowFieldIsNotEmpty(taPVPakPV[k], "PradetaTiektiNuo"))
                             {
@@ -1115,7 +1116,7 @@ namespace PragmaToGPAIS
                         }
                         if (Helpers.DataRowFieldIsNotEmpty(taIrasasData[j], "Kiekis"))
                         {
-                            xmlIrasas.kiekis = Helpers.ExtractDecimalFromDataRow(taIrasasData[j], "Kiekis").ToString();
+                            xmlIrasas.kiekis = Helpers.ExtractDecimalFromDataRow(taIrasasData[j], "Kiekis").ToString(CultureInfo.InvariantCulture);
                         }
                         if (Helpers.DataRowFieldIsNotEmpty(taIrasasData[j], "RegistracijosID"))
                         {
@@ -1156,8 +1157,6 @@ namespace PragmaToGPAIS
                         {
                             xmlIrasas.daugkartinesNeuzstatinesSpecified = false;
                         }
-
-                        xmlIrasas.daugkartinesNeuzstatinesSpecified = false;
 
                         xmlIrasasLst.Add(xmlIrasas);
                     }
@@ -1261,8 +1260,8 @@ namespace PragmaToGPAIS
                     // an AggregateException, which the calling method catches.
                     var response = client.PostAsync(wsEndpoint + serviceUrl, content).Result;
 
-                    // A non-success status is only printed, not thrown, so the caller still stores
-                    // a success result for this file.
+                    // A non-success status is printed and then thrown, so the caller stores an
+                    // error result for this file.
                     if (response.IsSuccessStatusCode)
                     {
                         Console.WriteLine("---------------------------------");
@@ -1282,6 +1281,7 @@ namespace PragmaToGPAIS
                         Console.WriteLine("---------------------------------");
                         Console.WriteLine("Nepavyko perduoti. Klaidos kodas: " + response.StatusCode);
                         Console.WriteLine("---------------------------------");
+                        throw new Exception("Nepavyko perduoti. Klaidos kodas: " + response.StatusCode);
                     }
                 }
             }

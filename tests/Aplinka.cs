@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using MySqlConnector;
 using Xunit;
 
@@ -28,19 +30,23 @@ namespace PragmaToGPAIS.Tests
             return katalogas;
         }
 
-        // programa paleidžiama kaip iš komandinės eilutės; grąžinamas kodas ir išvestis
+        // programa paleidžiama kaip iš komandinės eilutės, lietuviška kultūra (dešimtainis kablelis);
+        // grąžinamas kodas ir išvestis
         public static int Paleisti(out string isvestis, params string[] args)
         {
             StringWriter rasytojas = new StringWriter();
             TextWriter senas = Console.Out;
+            CultureInfo senaKultura = Thread.CurrentThread.CurrentCulture;
             Console.SetOut(rasytojas);
             Console.SetIn(new StringReader(""));
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("lt-LT");
             try
             {
                 return (int)typeof(Sync).Assembly.EntryPoint.Invoke(null, new object[] { args });
             }
             finally
             {
+                Thread.CurrentThread.CurrentCulture = senaKultura;
                 Console.SetOut(senas);
                 isvestis = rasytojas.ToString();
             }

@@ -70,7 +70,7 @@ namespace PragmaToGPAIS.Tests
             Assert.Equal(new[] { "1009021", "1009022" }, zurnalas.Descendants(Z + "salinamas").Select(e => (string)e.Attribute("id")));
             XElement irasas = zurnalas.Descendants(Z + "irasas").Single();
             Assert.Equal("1009023", (string)irasas.Attribute("id"));
-            Assert.Equal(new[] { "5001", "AP-1", "2024-07-01", "CL140:2", "CL118:1", "12.5", "PVM-42", "2024-07-02", "Pastaba" },
+            Assert.Equal(new[] { "5001", "AP-1", "2024-07-01", "CL140:2", "CL118:1", "12.5", "PVM-42", "2024-07-02", "Pastaba", "true" },
                 irasas.Elements().Select(e => e.Value));
             Assert.Equal(1, Aplinka.Rezultatas(902).Item1);
         }

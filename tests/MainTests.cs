@@ -51,10 +51,10 @@ namespace PragmaToGPAIS.Tests
         }
 
         [Fact]
-        public void DecimalTikIsDoubleIrApvalinamasIki6()
+        public void DecimalIsDoubleArDecimalApvalinamasIki6()
         {
             Assert.Equal(1.234568M, Helpers.ExtractDecimalFromDataRow(Eilute(1.23456789), "Laukas"));
-            Assert.Throws<InvalidCastException>(() => Helpers.ExtractDecimalFromDataRow(Eilute(1.5M), "Laukas"));
+            Assert.Equal(1.234568M, Helpers.ExtractDecimalFromDataRow(Eilute(1.23456789M), "Laukas"));
             Assert.Equal("12.5", Helpers.ExtractDecimalStringFromDataRow(Eilute("12,5"), "Laukas"));
         }
 

@@ -1,3 +1,5 @@
+using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -43,6 +45,12 @@ namespace PragmaToGPAIS.Tests
         {
             Aplinka.Produktai(911);
             Siusti("PutProductListWS", 911, "GPAIS_Produktai_911_");
+
+            // trys siuntimai vienu paleidimu: laiko užklausų atsakymai uždaromi, todėl ryšių nelaukiama 100 s
+            string isvestis;
+            Stopwatch laikas = Stopwatch.StartNew();
+            Assert.Equal(0, Aplinka.Paleisti(out isvestis, "PutProductListWS", Aplinka.Versija, "911;911;911", "localhost", Aplinka.Rysys, Aplinka.Katalogas()));
+            Assert.True(laikas.Elapsed.TotalSeconds < 60, laikas.Elapsed.ToString());
         }
 
         [Fact]
@@ -61,7 +69,7 @@ namespace PragmaToGPAIS.Tests
         }
 
         [Fact]
-        public void BeRaktoSiuntimasNepavyksta()
+        public void NepavykesSiuntimasIrasomasKaipKlaida()
         {
             Aplinka.Produktai(913);
             File.Delete(Path.Combine(Aplinka.AppPath, "id_rsa"));
@@ -74,6 +82,13 @@ namespace PragmaToGPAIS.Tests
             Assert.Equal(-1, rezultatas.Item1);
             Assert.Contains("id_rsa", rezultatas.Item2);
             Assert.Contains("Gauta klaida: " + rezultatas.Item2, isvestis);
+            Assert.Equal(pries, Gauti());
+
+            // paslauga atmeta failą (nežinomas vartotojas)
+            File.Copy(Path.Combine(Aplinka.Stubs, "run", "id_rsa"), Path.Combine(Aplinka.AppPath, "id_rsa"), true);
+            File.WriteAllText(Path.Combine(Aplinka.AppPath, "username"), "kitas-vartotojas");
+            Assert.Equal(-1, Aplinka.Paleisti(out isvestis, "PutProductListWS", Aplinka.Versija, "913", "localhost", Aplinka.Rysys, Aplinka.Katalogas()));
+            Assert.Equal(Tuple.Create((int?)-1, "Nepavyko perduoti. Klaidos kodas: Unauthorized"), Aplinka.Rezultatas(913));
             Assert.Equal(pries, Gauti());
         }
 
