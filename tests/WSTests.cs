@@ -72,23 +72,23 @@ namespace PragmaToGPAIS.Tests
         public void NepavykesSiuntimasIrasomasKaipKlaida()
         {
             Aplinka.Produktai(913);
-            File.Delete(Path.Combine(Aplinka.AppPath, "id_rsa"));
             string[] pries = Gauti();
             string isvestis;
 
+            // paslauga atmeta failą (nežinomas vartotojas)
+            File.WriteAllText(Path.Combine(Aplinka.AppPath, "username"), "kitas-vartotojas");
+            Assert.Equal(-1, Aplinka.Paleisti(out isvestis, "PutProductListWS", Aplinka.Versija, "913", "localhost", Aplinka.Rysys, Aplinka.Katalogas()));
+            Assert.Equal(Tuple.Create((int?)-1, "Nepavyko perduoti. Klaidos kodas: Unauthorized"), Aplinka.Rezultatas(913));
+            Assert.Equal(pries, Gauti());
+
+            // be rakto failas nepasirašomas ir nesiunčiamas
+            File.Delete(Path.Combine(Aplinka.AppPath, "id_rsa"));
             Assert.Equal(-1, Aplinka.Paleisti(out isvestis, "PutProductListWS", Aplinka.Versija, "913", "localhost", Aplinka.Rysys, Aplinka.Katalogas()));
 
             var rezultatas = Aplinka.Rezultatas(913);
             Assert.Equal(-1, rezultatas.Item1);
             Assert.Contains("id_rsa", rezultatas.Item2);
             Assert.Contains("Gauta klaida: " + rezultatas.Item2, isvestis);
-            Assert.Equal(pries, Gauti());
-
-            // paslauga atmeta failą (nežinomas vartotojas)
-            File.Copy(Path.Combine(Aplinka.Stubs, "run", "id_rsa"), Path.Combine(Aplinka.AppPath, "id_rsa"), true);
-            File.WriteAllText(Path.Combine(Aplinka.AppPath, "username"), "kitas-vartotojas");
-            Assert.Equal(-1, Aplinka.Paleisti(out isvestis, "PutProductListWS", Aplinka.Versija, "913", "localhost", Aplinka.Rysys, Aplinka.Katalogas()));
-            Assert.Equal(Tuple.Create((int?)-1, "Nepavyko perduoti. Klaidos kodas: Unauthorized"), Aplinka.Rezultatas(913));
             Assert.Equal(pries, Gauti());
         }
 
