@@ -4,10 +4,9 @@ using System.Data.OleDb;
 using System.Globalization;
 using System.Net.Http;
 
-using Ms = System.IO;
-using Mg = System.Xml.Serialization;
+using System.IO;
+using System.Xml.Serialization;
 
-using BC = Org.BouncyCastle.Crypto;
 using ET = PragmaToGPAIS.EntityTypesProduct;
 using EI = PragmaToGPAIS.EntityTypesRegystry;
 using System.Collections.Generic;
@@ -987,11 +986,11 @@ namespace PragmaToGPAIS
                     }
 
                     //XML serializavimas i faila
-                    Mg.XmlSerializer myProdukai = new Mg.XmlSerializer(typeof(ET.ProduktuSarasas),
+                    XmlSerializer myProdukai = new XmlSerializer(typeof(ET.ProduktuSarasas),
                      "urn:x-gpais:vvs:produktai");
                     // UTF8Encoding(false) writes UTF-8 without a byte order mark.
-                    using (Ms.StreamWriter sw = new
-                        Ms.StreamWriter(faile, false,
+                    using (StreamWriter sw = new
+                        StreamWriter(faile, false,
                             new UTF8Encoding(false)))
                     {
                         myProdukai.Serialize(sw, xmlProdukai);
@@ -1185,10 +1184,10 @@ namespace PragmaToGPAIS
 
 
                     //XML serializavimas i faila
-                    Mg.XmlSerializer myIrasas = new Mg.XmlSerializer(typeof(EI.IrasuSarasas),
+                    XmlSerializer myIrasas = new XmlSerializer(typeof(EI.IrasuSarasas),
                         "urn:x-gpais:vvs:zurnalas");
-                    using (Ms.StreamWriter sw = new
-                        Ms.StreamWriter(faile, false,
+                    using (StreamWriter sw = new
+                        StreamWriter(faile, false,
                             new UTF8Encoding(false)))
                     {
                         myIrasas.Serialize(sw, xmlIrasai);
@@ -1251,7 +1250,7 @@ namespace PragmaToGPAIS
                 {
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                     var request = new HttpRequestMessage(HttpMethod.Post, wsEndpoint + serviceUrl);
-                    string xml = Ms.File.ReadAllText(xmlFile);
+                    string xml = File.ReadAllText(xmlFile);
 
                     // The file text is sent as UTF-8 with media type application/xml.
                     var content = new StringContent(xml.ToString(), Encoding.UTF8, "application/xml");
