@@ -61,7 +61,7 @@ namespace PragmaToGPAIS
 
         
         // gauti laiką iš paslaugos serverio atsakymo antraštės
-        public static DateTime GetNistTime()
+        public static DateTime GetServerTime()
         {
             var request = (HttpWebRequest)WebRequest.Create(PragmaToGPAIS.Properties.Settings.Default.WSEndpoint);
             var response = request.GetResponse();
@@ -83,20 +83,20 @@ namespace PragmaToGPAIS
         // gauti siuntimui sugeneruotą datą>
         public static long GetCurrentUnixTimestampMillis()
         {
-            DateTime? nistTime = null;
+            DateTime? serverTime = null;
             try
             {
-                nistTime = GetNistTime();
-            }catch { nistTime = null; }
+                serverTime = GetServerTime();
+            }catch { serverTime = null; }
 
             // sugeneruojamas timestamp miliseundėmis
-            DateTime x = nistTime.HasValue ?nistTime.Value : DateTime.Now;
+            DateTime sendTime = serverTime.HasValue ?serverTime.Value : DateTime.Now;
 
-            System.Console.WriteLine("Siuntimui naudojamas laikas: " + x.ToLongDateString() + " " + x.ToLongTimeString() );
+            System.Console.WriteLine("Siuntimui naudojamas laikas: " + sendTime.ToLongDateString() + " " + sendTime.ToLongTimeString() );
             
             // The parsed server time is local-kind, and DateTime.Now is local too, so both convert
             // correctly here. For example, 1970-01-01 00:00:01 UTC gives 1000.
-            var UtcDate = x.ToUniversalTime();
+            var UtcDate = sendTime.ToUniversalTime();
             return (long)(UtcDate - UnixEpoch).TotalMilliseconds;
         }
 
