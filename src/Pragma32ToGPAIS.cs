@@ -346,7 +346,7 @@ namespace PragmaToGPAIS
 
                 // The test runs only for exactly one argument that matches "TestTLS12"
                 // case-sensitively.
-                if (args != null && args.Length == 1 && args[0].ToString() == "TestTLS12")
+                if (args != null && args.Length == 1 && args[0] == "TestTLS12")
                 {
                     TestTLS12();
                     Console.WriteLine("-----------------------------------------------------------------------");

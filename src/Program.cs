@@ -821,7 +821,7 @@ namespace PragmaToGPAIS
                         // Unlike the other product kinds, this ID is held as a nullable value and
                         // passed to the packaging queries as int?.
                         Int64? taPvID = 0;
-                        taPvID = Helpers.ExtractLongFromDataRow(taPVData[j], "IEGPAIS_FailasPrekinisVienetasID"); ;
+                        taPvID = Helpers.ExtractLongFromDataRow(taPVData[j], "IEGPAIS_FailasPrekinisVienetasID");
                         ET.PrekinisVienetas xmlPrekVien = new ET.PrekinisVienetas();
                         if (Helpers.DataRowFieldIsNotEmpty(taPVData[j], "RegistracijosID"))
                         {
@@ -1011,13 +1011,11 @@ namespace PragmaToGPAIS
             catch (Exception er)
             {
 
-                string errorMessage = "";
-                errorMessage = er.Message;
                 // Only the inner exception goes to the console here. The outer message is returned
                 // through errMessage, and the caller prints it.
                 Console.WriteLine(er.InnerException);
                 err = true;
-                errMessage = errorMessage;
+                errMessage = er.Message;
             }
         }
 
@@ -1203,11 +1201,9 @@ namespace PragmaToGPAIS
             }
             catch (Exception er)
             {
-                string errorMessage = "";
-                errorMessage = er.Message;
                 Console.WriteLine(er.InnerException);
                 err = true;
-                errMessage = errorMessage;
+                errMessage = er.Message;
             }
         }
 
@@ -1249,11 +1245,10 @@ namespace PragmaToGPAIS
                 using (var client = ClientHelper.GetClient(wsEndpoint, md))
                 {
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-                    var request = new HttpRequestMessage(HttpMethod.Post, wsEndpoint + serviceUrl);
                     string xml = File.ReadAllText(xmlFile);
 
                     // The file text is sent as UTF-8 with media type application/xml.
-                    var content = new StringContent(xml.ToString(), Encoding.UTF8, "application/xml");
+                    var content = new StringContent(xml, Encoding.UTF8, "application/xml");
 
                     // .Result blocks until the response arrives. A transport failure surfaces as
                     // an AggregateException, which the calling method catches.
